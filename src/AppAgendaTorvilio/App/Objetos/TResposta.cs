@@ -1,0 +1,11 @@
+namespace Componentes
+{
+    public class TResposta
+    {
+        public bool Erro;
+        public string MensagemErro;        
+        public bool SessaoValida;        
+        public double   IdResposta;
+        public string   OperacaoOkString;
+    }
+}

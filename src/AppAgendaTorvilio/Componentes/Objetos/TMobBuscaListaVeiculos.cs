@@ -1,0 +1,10 @@
+namespace Componentes
+{
+    public class TMobBuscaListaVeiculos
+    {
+        public double[] ListaIdCliente;
+        public bool IgnorarSocios;
+        public double   IdUsuario;
+
+    }
+}

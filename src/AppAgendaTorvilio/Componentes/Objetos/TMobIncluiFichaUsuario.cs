@@ -1,0 +1,12 @@
+namespace Componentes
+{
+    public class TMobIncluiFichaUsuario
+    {
+        public double IdUsuario;                          
+        public string Chassi;                             
+        public int    ClienteProprietario;                
+        public int    ClienteUsuario;                     
+        public bool   Principal;                          
+        public bool   Excluir;                            
+    }
+}

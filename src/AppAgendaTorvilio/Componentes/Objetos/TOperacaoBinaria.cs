@@ -1,0 +1,11 @@
+namespace Componentes
+{
+    public class TOperacaoBinaria
+    {
+        public string   ComandoSQL;
+        public bool     GravarLog;
+        public double   IdUsuario;
+        public string   SessionId;
+        public string   ValorBinario;
+    }
+}

@@ -1,0 +1,8 @@
+namespace Componentes
+{
+    public class TValidaDispositivo
+    {
+        public int IdEmpresaGrupo;
+        public string TokenID;
+    }
+}

@@ -1,0 +1,8 @@
+namespace Componentes
+{
+    public class TMobBuscaCadastroCliente
+    {
+        public double    IdUsuario;            
+        public string    Cpf;                  
+    }
+}

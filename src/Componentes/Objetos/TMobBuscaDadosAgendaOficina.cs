@@ -1,0 +1,10 @@
+namespace Componentes
+{
+    public class TMobBuscaDadosAgendaOficina
+    {
+        public double    IdUsuario;
+        public int       Empresa;
+        public int       Revenda;
+        public int       Contato;
+    }
+}

@@ -1,0 +1,8 @@
+namespace Componentes
+{
+    public class TMobBuscaFicha
+    {
+        public double IdUsuario;      
+        public string PlacaChassi;  
+    }
+}

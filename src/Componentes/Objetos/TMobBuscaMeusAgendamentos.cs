@@ -1,0 +1,9 @@
+namespace Componentes
+{
+    public class TMobBuscaMeusAgendamentos
+    {
+        public double IdCliente;
+        public int	Empresa;
+        public double IdUsuario;
+    }
+}

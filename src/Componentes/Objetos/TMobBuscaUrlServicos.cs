@@ -1,0 +1,10 @@
+namespace Componentes
+{
+    public class TMobBuscaUrlServicos
+    {
+        public int IdEmpresaGrupo;                     
+        public int VersaoPrograma;                     
+        public bool LoginApp;
+        public bool LoginClient;
+    }
+}

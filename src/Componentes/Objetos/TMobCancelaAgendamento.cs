@@ -1,0 +1,10 @@
+namespace Componentes
+{
+    public class TMobCancelaAgendamento
+    {
+        public int    Empresa;          
+        public int    Revenda;          
+        public int    Contato;
+        public double IdUsuario;
+    }
+}

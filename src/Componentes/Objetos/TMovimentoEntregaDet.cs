@@ -1,0 +1,9 @@
+namespace Componentes
+{
+    public class TMovimentoEntregaDet
+    {
+        public string Titulo;
+        public string ImagemUrl;
+        public int    ImagemIdx;
+    }
+}

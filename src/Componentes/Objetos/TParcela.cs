@@ -1,0 +1,8 @@
+namespace Componentes
+{
+    public class TParcela
+    {
+        public int      Quantidade;
+        public double   ValorParcela;
+    }
+}

@@ -1,0 +1,10 @@
+namespace Componentes
+{
+    public class TRespostaBuscaAgendamento
+    {
+        public TAgendamento[] Agendamentos;
+        public string ClienteBanda;
+        public  bool  Erro;                            
+        public  string   MensagemErro;
+    }
+}

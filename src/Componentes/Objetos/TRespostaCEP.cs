@@ -1,0 +1,8 @@
+namespace Componentes
+{
+    public class TRespostaCEP
+    {
+        public TCEP[] ListaCEP;
+        public  string   MensagemErro;
+    }
+}
