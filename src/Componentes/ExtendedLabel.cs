@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace Componentes
+{
+    public class ExtendedLabel : Label
+    {
+    }
+}

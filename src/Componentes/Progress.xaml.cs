@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace Componentes
+{
+    public partial class Progress : ContentView
+    {
+        public Progress()
+        {
+            InitializeComponent();
+        }
+    }
+}
