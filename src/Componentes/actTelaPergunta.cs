@@ -1,16 +1,9 @@
-using Android.Graphics;
-using FFImageLoading;
-using FFImageLoading.Transformations;
-using Java.Util;
 using Newtonsoft.Json;
-using PCLCrypto;
 using Plugin.InputKit.Shared.Controls;
-using Rg.Plugins.Popup.Services;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using Xamarin.Forms.PlatformConfiguration.TizenSpecific;
 using Xamarin.Forms.Xaml;
 
 namespace Componentes

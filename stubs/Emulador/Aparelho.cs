@@ -20,6 +20,8 @@ namespace Emulador
 
         public static Aparelho Inicia()
         {
+            // Como o Android, cria a pasta de dados do app antes de iniciá-lo
+            System.IO.Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.DoNotVerify));
             var aparelho = new Aparelho();
             var activity = new AgendaTorvilio.Droid.MainActivity();
             activity.GetType().GetMethod("OnCreate", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)

@@ -12,7 +12,6 @@ namespace Xamarin.Forms
 		internal bool Visivel;
 
 		public string Title { get; set; }
-		public Thickness Padding { get; set; }
 
 		public event EventHandler Appearing;
 		public event EventHandler Disappearing;
@@ -21,7 +20,6 @@ namespace Xamarin.Forms
 
 		protected virtual void OnAppearing() { }
 		protected virtual void OnDisappearing() { }
-		protected virtual bool OnBackButtonPressed() { return false; }
 
 		// A página passa a ser a visível (a de uma NavigationPage é a do topo).
 		public virtual void SendAppearing()
@@ -29,6 +27,7 @@ namespace Xamarin.Forms
 			if (Visivel)
 				return;
 			Visivel = true;
+			Width = 360;
 			OnAppearing();
 			Appearing?.Invoke(this, EventArgs.Empty);
 		}
@@ -41,9 +40,6 @@ namespace Xamarin.Forms
 			OnDisappearing();
 			Disappearing?.Invoke(this, EventArgs.Empty);
 		}
-
-		// Botão voltar do aparelho; true quando a página tratou.
-		public virtual bool SendBackButtonPressed() { return OnBackButtonPressed(); }
 
 		public Task DisplayAlert(string title, string message, string cancel)
 		{
@@ -117,13 +113,10 @@ namespace Xamarin.Forms
 		internal readonly List<Page> Pilha = new List<Page>();
 
 		public static readonly BindableProperty HasNavigationBarProperty = BindableProperty.Create("HasNavigationBar", typeof(bool), typeof(NavigationPage), true);
-		public static bool GetHasNavigationBar(BindableObject page) { return (bool)page.GetValue(HasNavigationBarProperty); }
-		public static void SetHasNavigationBar(BindableObject page, bool value) { page.SetValue(HasNavigationBarProperty, value); }
 
 		public NavigationPage(Page root) { Empilha(root); }
 
 		public Page CurrentPage { get { return Pilha.LastOrDefault(); } }
-		public Page RootPage { get { return Pilha.FirstOrDefault(); } }
 
 		internal void Empilha(Page page)
 		{
@@ -174,13 +167,6 @@ namespace Xamarin.Forms
 		{
 			CurrentPage?.SendDisappearing();
 			base.SendDisappearing();
-		}
-
-		public override bool SendBackButtonPressed()
-		{
-			if (CurrentPage != null && CurrentPage.SendBackButtonPressed())
-				return true;
-			return Desempilha() != null;
 		}
 	}
 
@@ -249,12 +235,6 @@ namespace Xamarin.Forms
 		{
 			lock (inscricoes)
 				inscricoes.Add(new Inscricao { Assinante = subscriber, Mensagem = message, Remetente = typeof(TSender), Acao = o => callback((TSender)o) });
-		}
-
-		public static void Unsubscribe<TSender>(object subscriber, string message) where TSender : class
-		{
-			lock (inscricoes)
-				inscricoes.RemoveAll(i => i.Assinante == subscriber && i.Mensagem == message && i.Remetente == typeof(TSender));
 		}
 
 		public static void Send<TSender>(TSender sender, string message) where TSender : class

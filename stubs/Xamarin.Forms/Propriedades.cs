@@ -75,7 +75,6 @@ namespace Xamarin.Forms
 		INotifyPropertyChanged origemObservada;
 
 		public event PropertyChangedEventHandler PropertyChanged;
-		public event EventHandler BindingContextChanged;
 
 		public object BindingContext
 		{
@@ -100,10 +99,7 @@ namespace Xamarin.Forms
 			OnPropertyChanged("BindingContext");
 		}
 
-		protected virtual void OnBindingContextChanged()
-		{
-			BindingContextChanged?.Invoke(this, EventArgs.Empty);
-		}
+		protected virtual void OnBindingContextChanged() { }
 
 		public object GetValue(BindableProperty property)
 		{

@@ -13,14 +13,10 @@ namespace Xamarin.Forms
 		public double A { get; }
 
 		public Color(double r, double g, double b, double a) { R = r; G = g; B = b; A = a; }
-		public Color(double r, double g, double b) : this(r, g, b, 1) { }
 
 		public static Color Default { get { return new Color(-1, -1, -1, -1); } }
-		public static Color Transparent { get { return new Color(1, 1, 1, 0); } }
-		public static Color Black { get { return FromHex("#000000"); } }
-		public static Color White { get { return FromHex("#FFFFFF"); } }
 
-		public static Color FromRgba(int r, int g, int b, int a) { return new Color(r / 255.0, g / 255.0, b / 255.0, a / 255.0); }
+		static Color FromRgba(int r, int g, int b, int a) { return new Color(r / 255.0, g / 255.0, b / 255.0, a / 255.0); }
 
 		// "#RGB", "#ARGB", "#RRGGBB", "#AARRGGBB".
 		public static Color FromHex(string hex)
@@ -52,13 +48,7 @@ namespace Xamarin.Forms
 			return FromRgba(c.R, c.G, c.B, c.A);
 		}
 
-		public string ToHex()
-		{
-			Func<double, string> x = v => ((int)Math.Round(v * 255)).ToString("X2");
-			return "#" + x(A) + x(R) + x(G) + x(B);
-		}
-
-		public override string ToString() { return this == Default ? "Default" : ToHex(); }
+		public override string ToString() { return "[Color A=" + A + ", R=" + R + ", G=" + G + ", B=" + B + "]"; }
 		public override bool Equals(object obj) { return obj is Color c && c.R == R && c.G == G && c.B == B && c.A == A; }
 		public override int GetHashCode() { return HashCode.Combine(R, G, B, A); }
 		public static bool operator ==(Color a, Color b) { return a.Equals(b); }
@@ -75,8 +65,6 @@ namespace Xamarin.Forms
 		public Thickness(double uniformSize) : this(uniformSize, uniformSize, uniformSize, uniformSize) { }
 		public Thickness(double horizontalSize, double verticalSize) : this(horizontalSize, verticalSize, horizontalSize, verticalSize) { }
 		public Thickness(double left, double top, double right, double bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
-
-		public static implicit operator Thickness(double uniformSize) { return new Thickness(uniformSize); }
 
 		internal static Thickness Parse(string s)
 		{
@@ -104,9 +92,7 @@ namespace Xamarin.Forms
 		public static readonly LayoutOptions Center = new LayoutOptions(LayoutAlignment.Center, false);
 		public static readonly LayoutOptions End = new LayoutOptions(LayoutAlignment.End, false);
 		public static readonly LayoutOptions Fill = new LayoutOptions(LayoutAlignment.Fill, false);
-		public static readonly LayoutOptions StartAndExpand = new LayoutOptions(LayoutAlignment.Start, true);
 		public static readonly LayoutOptions CenterAndExpand = new LayoutOptions(LayoutAlignment.Center, true);
-		public static readonly LayoutOptions EndAndExpand = new LayoutOptions(LayoutAlignment.End, true);
 		public static readonly LayoutOptions FillAndExpand = new LayoutOptions(LayoutAlignment.Fill, true);
 	}
 
@@ -136,7 +122,6 @@ namespace Xamarin.Forms
 	public class ImageSource
 	{
 		public static ImageSource FromFile(string file) { return new FileImageSource { File = file }; }
-		public static implicit operator ImageSource(string source) { return FromFile(source); }
 	}
 
 	public class FileImageSource : ImageSource
@@ -148,10 +133,8 @@ namespace Xamarin.Forms
 	public enum StackOrientation { Vertical, Horizontal }
 	public enum ScrollToPosition { MakeVisible, Start, Center, End }
 	public enum LineBreakMode { NoWrap, WordWrap, CharacterWrap, HeadTruncation, TailTruncation, MiddleTruncation }
-	public enum TextAlignment { Start, Center, End }
 	public enum SeparatorVisibility { Default, None }
 	public enum ListViewSelectionMode { None, Single }
-	public enum FontAttributes { None = 0, Bold = 1, Italic = 2 }
 	public enum XamlCompilationOptions { Skip = 1, Compile = 2 }
 
 	[AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
@@ -185,16 +168,14 @@ namespace Xamarin.Forms
 	public class Command : ICommand
 	{
 		readonly Action<object> acao;
-		readonly Func<object, bool> podeExecutar;
 
-		public event EventHandler CanExecuteChanged;
+		public event EventHandler CanExecuteChanged { add { } remove { } }
 
-		public Command(Action<object> execute, Func<object, bool> canExecute = null) { acao = execute; podeExecutar = canExecute; }
+		public Command(Action<object> execute) { acao = execute; }
 		public Command(Action execute) : this(o => execute()) { }
 
-		public bool CanExecute(object parameter) { return podeExecutar == null || podeExecutar(parameter); }
+		public bool CanExecute(object parameter) { return true; }
 		public void Execute(object parameter) { acao(parameter); }
-		public void ChangeCanExecute() { CanExecuteChanged?.Invoke(this, EventArgs.Empty); }
 	}
 
 	public sealed class Command<T> : Command

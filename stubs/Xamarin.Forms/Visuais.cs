@@ -28,8 +28,8 @@ namespace Xamarin.Forms
 		public double WidthRequest { get { return (double)GetValue(WidthRequestProperty); } set { SetValue(WidthRequestProperty, value); } }
 		public bool IsFocused { get { return (bool)GetValue(IsFocusedProperty); } }
 
-		ResourceDictionary recursos;
-		public ResourceDictionary Resources { get { return recursos ?? (recursos = new ResourceDictionary()); } set { recursos = value; } }
+		// Largura depois do layout: -1 até a página ser mostrada na tela do aparelho (360 de largura).
+		public double Width { get; internal set; } = -1;
 
 		public bool Focus() { SetValue(IsFocusedProperty, true); return true; }
 		public void Unfocus() { SetValue(IsFocusedProperty, false); }
@@ -64,10 +64,9 @@ namespace Xamarin.Forms
 	public sealed class TapGestureRecognizer : GestureRecognizer
 	{
 		public static readonly BindableProperty CommandProperty = BindableProperty.Create("Command", typeof(ICommand), typeof(TapGestureRecognizer));
-		public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create("CommandParameter", typeof(object), typeof(TapGestureRecognizer));
 
 		public ICommand Command { get { return (ICommand)GetValue(CommandProperty); } set { SetValue(CommandProperty, value); } }
-		public object CommandParameter { get { return GetValue(CommandParameterProperty); } set { SetValue(CommandParameterProperty, value); } }
+		public object CommandParameter { get; set; }
 		public int NumberOfTapsRequired { get; set; } = 1;
 
 		public event EventHandler Tapped;
@@ -111,11 +110,6 @@ namespace Xamarin.Forms
 		public static readonly BindableProperty RowSpanProperty = BindableProperty.Create("RowSpan", typeof(int), typeof(Grid), 1);
 		public static readonly BindableProperty ColumnSpanProperty = BindableProperty.Create("ColumnSpan", typeof(int), typeof(Grid), 1);
 
-		public static int GetRow(BindableObject bindable) { return (int)bindable.GetValue(RowProperty); }
-		public static void SetRow(BindableObject bindable, int value) { bindable.SetValue(RowProperty, value); }
-		public static int GetColumn(BindableObject bindable) { return (int)bindable.GetValue(ColumnProperty); }
-		public static void SetColumn(BindableObject bindable, int value) { bindable.SetValue(ColumnProperty, value); }
-
 		public List<RowDefinition> RowDefinitions { get; set; } = new List<RowDefinition>();
 		public List<ColumnDefinition> ColumnDefinitions { get; set; } = new List<ColumnDefinition>();
 		public double RowSpacing { get; set; } = 6;
@@ -142,8 +136,6 @@ namespace Xamarin.Forms
 	public class Frame : ContentView
 	{
 		public bool HasShadow { get; set; } = true;
-		public float CornerRadius { get; set; } = -1;
-		public Color BorderColor { get; set; } = Color.Default;
 	}
 
 	[ContentProperty("Content")]
@@ -155,7 +147,6 @@ namespace Xamarin.Forms
 			get { return conteudo; }
 			set { if (conteudo != null) conteudo.Parent = null; conteudo = value; if (value != null) value.Parent = this; }
 		}
-		public StackOrientation Orientation { get; set; }
 	}
 
 	public class Label : View
@@ -167,11 +158,8 @@ namespace Xamarin.Forms
 		public Color TextColor { get { return (Color)GetValue(TextColorProperty); } set { SetValue(TextColorProperty, value); } }
 		public string FontFamily { get; set; }
 		public double FontSize { get; set; } = 14;
-		public FontAttributes FontAttributes { get; set; }
 		public int MaxLines { get; set; } = -1;
 		public LineBreakMode LineBreakMode { get; set; } = LineBreakMode.WordWrap;
-		public TextAlignment HorizontalTextAlignment { get; set; }
-		public TextAlignment VerticalTextAlignment { get; set; }
 	}
 
 	public class Entry : View
@@ -180,9 +168,6 @@ namespace Xamarin.Forms
 		public string Text { get { return (string)GetValue(TextProperty); } set { SetValue(TextProperty, value); } }
 		public string Placeholder { get; set; }
 		public bool IsPassword { get; set; }
-		public Color TextColor { get; set; } = Color.Default;
-		public string FontFamily { get; set; }
-		public double FontSize { get; set; } = 14;
 	}
 
 	public class Button : View
@@ -193,11 +178,6 @@ namespace Xamarin.Forms
 		public string Text { get { return (string)GetValue(TextProperty); } set { SetValue(TextProperty, value); } }
 		public ICommand Command { get { return (ICommand)GetValue(CommandProperty); } set { SetValue(CommandProperty, value); } }
 		public object CommandParameter { get; set; }
-		public Color TextColor { get; set; } = Color.Default;
-		public string FontFamily { get; set; }
-		public double FontSize { get; set; } = 14;
-		public FontAttributes FontAttributes { get; set; }
-		public int CornerRadius { get; set; } = -1;
 
 		public event EventHandler Clicked;
 
@@ -238,8 +218,5 @@ namespace Xamarin.Forms
 
 		public DateTime Date { get { return (DateTime)GetValue(DateProperty); } set { SetValue(DateProperty, value.Date); } }
 		public string Format { get { return (string)GetValue(FormatProperty); } set { SetValue(FormatProperty, value); } }
-		public Color TextColor { get; set; } = Color.Default;
-		public string FontFamily { get; set; }
-		public double FontSize { get; set; } = 14;
 	}
 }

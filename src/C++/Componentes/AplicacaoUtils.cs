@@ -6,7 +6,7 @@ namespace Componentes
 {
     public static class AplicacaoUtils
     {
-        public static string MontaComandoLeads(Utils ut, TConfigMobile Configuracoes, double idCliente, bool apenasAtivos, DateTime? dataIni, DateTime? dataFim, string listaEmpresas = null )
+        public static string MontaComandoLeads(Utils ut, TConfigMobile Configuracoes, double idCliente, bool apenasAtivos, DateTime? dataIni = null, DateTime? dataFim = null, string listaEmpresas = null )
         {
             string sqlSelect = "select A.ID, " +
                                "       C.NOME NOME_CLIENTE, " +

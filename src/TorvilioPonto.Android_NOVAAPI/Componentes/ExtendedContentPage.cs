@@ -1,9 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Threading;
-using AgendaTorvilio.Componentes;
 using AgendaTorvilio.DTO;
-using Xamarin.Essentials;
 using Xamarin.Forms;
 
 namespace Componentes

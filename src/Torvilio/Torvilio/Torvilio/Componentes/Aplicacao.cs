@@ -11,7 +11,6 @@ using System.IO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Data;
-using System.Data.SqlClient;
 using Mono.Data.Sqlite;
 using Plugin.InputKit.Shared.Controls;
 using Android.Content;
@@ -350,7 +349,7 @@ namespace Componentes
             CarregaGravaConfiguracoes(TTipoConfiguracao.CARREGAR);
             string lcVersaoApp;
 
-            lcVersaoApp = "ARRUMAR";
+            lcVersaoApp = Android.App.Application.Context.ApplicationContext.PackageManager.GetPackageInfo(Android.App.Application.Context.ApplicationContext.PackageName, 0).VersionName;
 
             
             if (Configuracoes.LoginAtivo && !Utils.StringEmpty(Configuracoes.DataHoraUltimoLoginStr))
@@ -1779,7 +1778,7 @@ namespace Componentes
             return lcResultado;
         }
 
-        public bool BuscaDados(string[] ListaComandoSQL, ERPDataTable[] ListaCds, string[] FiltroColunasRepetidas, TParametroSQL[] FiltroParametros)
+        public bool BuscaDados(string[] ListaComandoSQL, ERPDataTable[] ListaCds, string[] FiltroColunasRepetidas = null, TParametroSQL[] FiltroParametros = null)
         {
             if (this.localServicos == TTipoLocalServicos.LOCAL_PRINCIPAL)
             {
@@ -4309,7 +4308,7 @@ namespace Componentes
 
         }
 
-        public string HttpExecute(string url, Object Conteudo, bool ValidaSessao)
+        public string HttpExecute(string url, Object Conteudo, bool ValidaSessao = true)
         {
             string sessaoAtual = Configuracoes.SessionId;
             String pars;
@@ -4321,7 +4320,7 @@ namespace Componentes
 
             String lcUrl;
 
-            lcUrl = "https://ws.servicos.example/agenda/"; //produção
+            lcUrl = VariaveisLocais.UrlServicos(); //produção
 
             if (url != "Comandos/Login.ashx")
             {
@@ -4497,7 +4496,7 @@ namespace Componentes
             {
                 try
                 {
-                    result = ut.HttpGet("https://ws.servicos.example/agenda/comandos/retornadados.ashx");
+                    result = ut.HttpGet(VariaveisLocais.UrlServicos() + "comandos/retornadados.ashx");
                 }
                 catch
                 {

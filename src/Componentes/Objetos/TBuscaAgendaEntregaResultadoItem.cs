@@ -1,0 +1,6 @@
+namespace Componentes
+{
+    public class TBuscaAgendaEntregaResultadoItem
+    {
+    }
+}

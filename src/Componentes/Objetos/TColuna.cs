@@ -1,0 +1,8 @@
+namespace Componentes
+{
+    public class TColuna
+    {
+        public string Nome;
+        public string Tipo;
+    }
+}

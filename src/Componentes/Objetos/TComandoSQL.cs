@@ -1,0 +1,8 @@
+namespace Componentes
+{
+    public class TComandoSQL
+    {
+        public string Comando;
+        public string NomeTabela;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Componentes
+{
+    public class TGrupoCampos
+    {
+        public TColuna[] Colunas;
+    }
+}

@@ -1,0 +1,8 @@
+namespace Componentes
+{
+    public class TParametroSQL
+    {
+        public string NomeParametro;
+        public string ValorStr;
+    }
+}
