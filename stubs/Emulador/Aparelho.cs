@@ -22,6 +22,7 @@ namespace Emulador
         {
             // Como o Android, cria a pasta de dados do app antes de iniciá-lo
             System.IO.Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.DoNotVerify));
+            CultureInfo.CurrentCulture = new CultureInfo("pt-BR"); // o idioma do aparelho
             var aparelho = new Aparelho();
             var activity = new AgendaTorvilio.Droid.MainActivity();
             activity.GetType().GetMethod("OnCreate", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
@@ -124,6 +125,9 @@ namespace Emulador
                 case DatePicker dp:
                     sb.Append(recuo).Append(Numera(dp)).Append("data: ").Append(dp.Date.ToString(dp.Format, CultureInfo.CurrentCulture)).Append('\n');
                     break;
+                case Image img when img.Source != null:
+                    sb.Append(recuo).Append("<").Append(img.Source).Append(">\n");
+                    break;
                 case ActivityIndicator ai when ai.IsRunning:
                     sb.Append(recuo).Append("(carregando...)\n");
                     break;
@@ -134,11 +138,9 @@ namespace Emulador
                             sb.Append(recuo).Append(Numera(new KeyValuePair<ListView, object>(lv, tc.BindingContext))).Append(tc.Text).Append('\n');
                         else if (celula is ViewCell vc)
                         {
-                            sb.Append(recuo).Append("- ");
-                            if (lv.GestureRecognizers.Count == 0 && !TemToque(vc.View))
-                                sb.Append(Numera(new KeyValuePair<ListView, object>(lv, vc.BindingContext)));
-                            sb.Append('\n');
-                            Escreve(sb, vc.View, proximo + 1);
+                            if (!TemToque(vc.View))
+                                sb.Append(recuo).Append(Numera(new KeyValuePair<ListView, object>(lv, vc.BindingContext))).Append("(item)\n");
+                            Escreve(sb, vc.View, proximo);
                         }
                     }
                     return;

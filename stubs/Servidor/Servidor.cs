@@ -495,7 +495,7 @@ namespace Servidor
         }
 
         // Literais de data do SQL Server (Utils.DataHoraPSQL/DataPSql) viram literais simples; '+' junto de texto vira '||'.
-        public static string TraduzSQL(string sql)
+        static string TraduzSQL(string sql)
         {
             sql = Regex.Replace(sql, @"convert\s*\(\s*(DATETIME|DATE)\s*,\s*('[^']*')\s*,\s*21\s*\)", "$2", RegexOptions.IgnoreCase);
             string[] partes = Regex.Split(sql, "('(?:[^']|'')*')");
@@ -575,7 +575,7 @@ namespace Servidor
             return sb.ToString();
         }
 
-        public static string CriptografaSenha(string senha)
+        static string CriptografaSenha(string senha)
         {
             return Hash("<SENHA_SALT_INICIO>" + senha + "<SENHA_SALT_FIM>");
         }

@@ -15,4 +15,16 @@ public static class Ambiente
         new Xamarin.Forms.Application();
         return new Aplicacao(new ExtendedContentPage(), modulo);
     }
+
+    // Um comando direto no banco do back-end stand-in (para mudar ou conferir seus dados)
+    public static object Sql(Servidor.Servidor servidor, string comando)
+    {
+        using (var c = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + servidor.CaminhoBanco + ";Pooling=False"))
+        {
+            c.Open();
+            var cmd = c.CreateCommand();
+            cmd.CommandText = comando;
+            return cmd.ExecuteScalar();
+        }
+    }
 }

@@ -9,24 +9,21 @@ namespace AgendaTorvilio.Tests
     // Chamadas do Aplicacao ao back-end stand-in (stubs/Servidor), iniciado por teste numa porta livre.
     public class ServidorTests : IDisposable
     {
-        readonly string pasta = Path.Combine(Path.GetTempPath(), "agenda-teste-" + Guid.NewGuid().ToString("N"));
+        readonly string pasta = Path.Combine(Path.GetTempPath(), "agenda-servidor-" + Guid.NewGuid().ToString("N"));
         readonly Servidor.Servidor servidor;
         readonly Aplicacao app;
 
         public ServidorTests()
         {
-            servidor = Servidor.Servidor.Inicia(0, Path.Combine(pasta, "servidor"));
-            Directory.CreateDirectory(Path.Combine(pasta, "home"));
-            Environment.SetEnvironmentVariable("HOME", Path.Combine(pasta, "home"));
+            servidor = Servidor.Servidor.Inicia(0, pasta);
             Environment.SetEnvironmentVariable("AGENDA_URL_SERVICOS", servidor.UrlBase);
-            Xamarin.Forms.Hospedeiro.Reinicia();
-            new Xamarin.Forms.Application();
-            app = new Aplicacao(null, TModuloApp.Geral);
+            app = Ambiente.NovoApp(TModuloApp.Geral);
         }
 
         public void Dispose()
         {
             servidor.Para();
+            Directory.Delete(pasta, true);
         }
 
         object Sql(string comando)
@@ -136,7 +133,7 @@ namespace AgendaTorvilio.Tests
         {
             Assert.True(Entra("admin", "1234"));
             Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_S3", servidor.UrlBase.Replace("agenda/", ""));
-            string arquivo = Path.Combine(pasta, "servidor", "s3", "agenda-torvilio", "fotos", "show.jpg");
+            string arquivo = Path.Combine(pasta, "s3", "agenda-torvilio", "fotos", "show.jpg");
 
             Assert.True(app.AmazonUpload("fotos/show.jpg", new MemoryStream(new byte[] { 1, 2, 3 })).Result);
             Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(arquivo));

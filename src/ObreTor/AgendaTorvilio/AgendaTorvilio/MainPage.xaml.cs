@@ -101,6 +101,8 @@ namespace AgendaTorvilio
                         progress.IsVisible = false;
                         app.ut.MensagemAviso(app.getMensagemErro());
                     }
+                    else if (dtBandas.Count() == 0)
+                        progress.IsVisible = false; // sem banda: o filtro avisa
                     else
                     {
                         AtualizaNomeBanda();
