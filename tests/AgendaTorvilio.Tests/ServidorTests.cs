@@ -61,8 +61,8 @@ namespace AgendaTorvilio.Tests
         {
             Sql("update GER_PARAMETRO set VALOR = '99' where NOME = 'VERSAO_MINIMA_MOBILE'");
 
-            Entra("admin", "1234");
-
+            Assert.False(Entra("admin", "1234"));
+            Assert.Equal("Existe uma versão mais atualizada deste aplicativo.", app.getMensagemErro());
             Assert.False(app.Configuracoes.LoginAtivo);
             Assert.Null(Sql("select SESSION_ID from GER_SESSAO"));
         }
@@ -138,7 +138,7 @@ namespace AgendaTorvilio.Tests
             Assert.True(app.AmazonUpload("fotos/show.jpg", new MemoryStream(new byte[] { 1, 2, 3 })).Result);
             Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(arquivo));
 
-            app.AmazonDelete("fotos/show.jpg").Wait();
+            Assert.True(app.AmazonDelete("fotos/show.jpg").Result);
             Assert.False(File.Exists(arquivo));
         }
     }

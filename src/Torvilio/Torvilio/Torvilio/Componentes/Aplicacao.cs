@@ -570,7 +570,7 @@ namespace Componentes
 
                     Application.Current.Properties["LOGANDO"] = false;
 
-                    if (resultLogin.LoginAutorizado)
+                    if (resultLogin.LoginAutorizado && resultLogin.VersaoOk)
                     {
                         if (this.Modulo == TModuloApp.ClienteFinal)
                         {
@@ -583,7 +583,7 @@ namespace Componentes
                         }
                     }
 
-                    return resultLogin.LoginAutorizado;
+                    return resultLogin.LoginAutorizado && resultLogin.VersaoOk;
 
 
                 }
@@ -5085,7 +5085,7 @@ namespace Componentes
 
                 Amazon.S3.Model.DeleteObjectResponse response1 = await s3Client.DeleteObjectAsync(deleteRequest);
 
-                resultado = response1.HttpStatusCode == System.Net.HttpStatusCode.OK;
+                resultado = response1.HttpStatusCode == System.Net.HttpStatusCode.NoContent;
             }
             catch
             {
