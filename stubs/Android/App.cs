@@ -24,9 +24,7 @@ namespace Android.App
     {
         public string Label { get; set; }
         public string Icon { get; set; }
-        public string Theme { get; set; }
         public bool MainLauncher { get; set; }
-        public Android.Content.PM.ConfigChanges ConfigurationChanges { get; set; }
     }
 }
 

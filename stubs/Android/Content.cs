@@ -130,11 +130,4 @@ namespace Android.Content.PM
             return new PackageInfo { VersionName = (string)m.Attribute(android + "versionName") };
         }
     }
-
-    [Flags]
-    public enum ConfigChanges
-    {
-        Orientation = 1,
-        ScreenSize = 2
-    }
 }

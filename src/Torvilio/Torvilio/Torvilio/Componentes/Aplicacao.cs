@@ -11,6 +11,7 @@ using System.IO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Data;
+using System.Data.SqlClient;
 using Mono.Data.Sqlite;
 using Plugin.InputKit.Shared.Controls;
 using Android.Content;
