@@ -208,6 +208,9 @@ namespace Servidor
                 case "comandos/alterasenha.ashx": return AlteraSenha(c, req);
                 case "comandos/resetarsenha.ashx": return ResetarSenha(c, req);
                 case "comandos/incluiusuario.ashx": return IncluiUsuario(c, req);
+                case "comandos/buscanotificacoes.ashx": return BuscaNotificacoes(c, req);
+                case "comandos/chatnovo.ashx": return ChatNovo(c, req);
+                case "comandos/chatmensagem.ashx": return ChatMensagem(c, req);
                 case "comandos/buscaurlservicosdms.ashx":
                     JObject u = Sucesso();
                     u["UrlServicosDMS"] = UrlBase;
@@ -217,7 +220,13 @@ namespace Servidor
                     return u;
                 default:
                     // ValidaSessao, GravaLog e o resto do DMS: registrado em REQUISICAO, responde sucesso sem linhas
-                    return Sucesso();
+                    // (listas vazias onde o cliente lê linhas ou itens; OperacaoOkString "S" onde lê a operação feita)
+                    JObject v = Sucesso();
+                    v["GrupoCampos"] = new JArray();
+                    v["ListaDados"] = new JArray();
+                    v["Itens"] = new JArray();
+                    v["OperacaoOkString"] = "S";
+                    return v;
             }
         }
 
@@ -481,6 +490,50 @@ namespace Servidor
                 (string)req["Login"], (string)req["Senha"], (string)req["Nome"], (string)req["Email"], grupo, cliente);
             JObject r = Sucesso();
             r["IdResposta"] = (long)Valor(c, "select last_insert_rowid()");
+            return r;
+        }
+
+        JObject BuscaNotificacoes(SqliteConnection c, JObject req)
+        {
+            JArray notificacoes = new JArray();
+            foreach (Dictionary<string, object> n in Linhas(c, "select * from GER_NOTIFICACAO where (ID_CLIENTE = @p0 or ID_USUARIO = @p1) and DTA_LEITURA is null order by ID",
+                (long)(double)req["IdCliente"], (long)(double)req["IdUsuario"]))
+            {
+                notificacoes.Add(new JObject { ["Id"] = (long)n["ID"], ["Titulo"] = (string)n["TITULO"], ["Mensagem"] = (string)n["MENSAGEM"],
+                    ["KM"] = Convert.ToInt64(n["KM"] ?? 0L), ["Chassi"] = (string)n["CHASSI"], ["OrigemNotificacaoInt"] = Convert.ToInt64(n["ORIGEM_NOTIFICACAO"] ?? 0L),
+                    ["IdEmpresa"] = Convert.ToInt64(n["ID_EMPRESA"] ?? 0L), ["DataHoraEnvio"] = ValorJson(n["DTA_ENVIO"], "System.DateTime") });
+            }
+            JObject r = Sucesso();
+            r["Notificacoes"] = notificacoes;
+            return r;
+        }
+
+        // Chat aberto pelo vendedor (IdCliente) ou pelo cliente do app (IdCliente 0: o cliente do usuário)
+        JObject ChatNovo(SqliteConnection c, JObject req)
+        {
+            long usuario = (long)(double)req["IdUsuario"], tomador = (long)(double)req["IdUsuarioTomador"];
+            DateTime agora = DateTime.Now;
+            Executa(c, "insert into CHAT_CAPA (ID_CLIENTE, ID_EMPRESA, ID_DEPARTAMENTO, ID_USUARIO_TOMADOR, ID_ATENDIMENTO, ASSUNTO, DTA_INICIO, ANDAMENTO, EXCLUIDO_CLIENTE, OCULTAR, ENCERRAMENTO_SOLICITADO) " +
+                "values (coalesce(nullif(@p0, 0), (select ID_CLIENTE from GER_USUARIO where ID = @p1)), @p2, @p3, nullif(@p4, 0), nullif(@p5, 0), @p6, @p7, 1, 0, 0, 0)",
+                (long)(double)req["IdCliente"], usuario, (long)req["IdEmpresa"], (long)req["IdDepartamento"], tomador, (long)(double)req["IdAtendimento"],
+                (string)req["Assunto"], agora.ToString("yyyy-MM-dd HH:mm:ss", Inv));
+            JObject r = Sucesso();
+            r["IdChat"] = (long)Valor(c, "select last_insert_rowid()");
+            r["DataInicio"] = agora.ToString("dd/MM/yyyy HH:mm:ss", Inv);
+            r["NomeUsuario"] = (string)Valor(c, "select NOME from GER_USUARIO where ID = @p0", tomador);
+            return r;
+        }
+
+        // Grava a mensagem no chat e devolve os dados pedidos em BuscaDados
+        JObject ChatMensagem(SqliteConnection c, JObject req)
+        {
+            string agora = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", Inv);
+            long chat = (long)(double)req["IdChat"], usuario = (long)(double)req["IdUsuario"];
+            Executa(c, "insert into CHAT_ITEM (ID_CHAT, ID_USUARIO, MENSAGEM, DTA_MENSAGEM) values (@p0, @p1, @p2, @p3)", chat, usuario, (string)req["Mensagem"], agora);
+            JObject r = Sucesso();
+            r["IdResposta"] = (long)Valor(c, "select last_insert_rowid()");
+            Executa(c, "update CHAT_CAPA set ULTIMA_MENSAGEM = @p0, DTA_ULTIMA_MENSAGEM = @p1, ID_USUARIO_ULTIMA_MENSAGEM = @p2 where ID = @p3", (string)req["Mensagem"], agora, usuario, chat);
+            r["RetornoDados"] = RetornaDados(c, (JObject)req["BuscaDados"]);
             return r;
         }
 

@@ -9,7 +9,7 @@ insert into GER_PARAMETRO values ('MARCA', 'TORVILIO');
 insert into GER_PARAMETRO values ('S3_BUCKET', 'agenda-torvilio');
 insert into GER_PARAMETRO values ('S3_USUARIO', 'AKIASTANDIN000000000');
 insert into GER_PARAMETRO values ('S3_SENHA', 'segredo-do-stand-in');
-insert into GER_PARAMETRO values ('S3_PASTA_EXTERNA', 'externo');
+insert into GER_PARAMETRO values ('S3_PASTA_EXTERNA', 'externo/');
 
 create table GER_SESSAO (ID_USUARIO integer primary key, SESSION_ID varchar(40), DTA_LOGIN datetime);
 create table REQUISICAO (ID integer primary key autoincrement, ENDPOINT varchar(100), JSON text, DTA_HORA datetime);
@@ -78,6 +78,11 @@ insert into CHAT_CAPA values (2, 4, 2, 2, 1, 3, null, 'Contrato de formatura', '
 create table CHAT_ITEM (ID integer primary key autoincrement, ID_CHAT integer, ID_USUARIO integer, MENSAGEM varchar(500), DTA_MENSAGEM datetime, DTA_LEITURA datetime);
 insert into CHAT_ITEM values (1, 1, 1, 'Qual o valor para junho?', '2024-05-02 10:00:00', '2024-05-02 10:05:00');
 insert into CHAT_ITEM values (2, 1, 2, 'Podemos fechar para junho.', '2024-05-02 10:15:00', null);
+
+create table GER_NOTIFICACAO (ID integer primary key autoincrement, ID_CLIENTE integer, ID_USUARIO integer, TITULO varchar(100), MENSAGEM varchar(500),
+  KM integer, CHASSI varchar(30), ORIGEM_NOTIFICACAO integer, ID_EMPRESA integer, DTA_ENVIO datetime, DTA_LEITURA datetime);
+insert into GER_NOTIFICACAO values (1, 4, null, 'Contrato', 'Seu contrato de formatura foi confirmado.', null, null, 1, 2, '2024-05-11 09:00:00', null);
+insert into GER_NOTIFICACAO values (2, 4, null, 'Lembrete', 'Já lida.', null, null, 1, 2, '2024-05-01 09:00:00', '2024-05-01 10:00:00');
 
 create table GER_ARQUIVO (ID integer primary key autoincrement, DTA_MODIFICACAO datetime, ID_USUARIO integer, TIPO varchar(10), BUCKET varchar(60),
   CAMINHO_RELATIVO varchar(200), ID_ARQUIVO_PACOTE integer, ID_EMPRESA_GRUPO integer);
