@@ -16,8 +16,28 @@ public static class Ambiente
         return new Aplicacao(new ExtendedContentPage(), modulo);
     }
 
+}
+
+// Testes contra o back-end stand-in, iniciado numa porta livre, com a URL de serviços do app apontada para ele
+public abstract class ComServidor : IDisposable
+{
+    protected readonly string pasta = Path.Combine(Path.GetTempPath(), "agenda-servidor-" + Guid.NewGuid().ToString("N"));
+    protected readonly Servidor.Servidor servidor;
+
+    protected ComServidor()
+    {
+        servidor = Servidor.Servidor.Inicia(0, pasta);
+        Environment.SetEnvironmentVariable("AGENDA_URL_SERVICOS", servidor.UrlBase);
+    }
+
+    public void Dispose()
+    {
+        servidor.Para();
+        Directory.Delete(pasta, true);
+    }
+
     // Um comando direto no banco do back-end stand-in (para mudar ou conferir seus dados)
-    public static object Sql(Servidor.Servidor servidor, string comando)
+    protected object Sql(string comando)
     {
         using (var c = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + servidor.CaminhoBanco + ";Pooling=False"))
         {

@@ -4,23 +4,9 @@ using Componentes;
 using Xunit;
 
 // Cache local renovado no login, chat e leads, contra o back-end stand-in
-public class CacheChatTests : IDisposable
+public class CacheChatTests : ComServidor
 {
-    readonly string pasta = Path.Combine(Path.GetTempPath(), "agenda-servidor-" + Guid.NewGuid().ToString("N"));
-    readonly Servidor.Servidor servidor;
     Aplicacao app;
-
-    public CacheChatTests()
-    {
-        servidor = Servidor.Servidor.Inicia(0, pasta);
-        Environment.SetEnvironmentVariable("AGENDA_URL_SERVICOS", servidor.UrlBase);
-    }
-
-    public void Dispose()
-    {
-        servidor.Para();
-        Directory.Delete(pasta, true);
-    }
 
     DBLocalOperacoes Entra(TModuloApp modulo, string login)
     {
@@ -29,7 +15,7 @@ public class CacheChatTests : IDisposable
         return new DBLocalOperacoes(new DataBase(app.configApp.DominioLogin, app.Modulo));
     }
 
-    string Sql(string comando) => Convert.ToString(Ambiente.Sql(servidor, comando));
+    new string Sql(string comando) => Convert.ToString(base.Sql(comando));
 
     [Fact]
     public void LoginGeralRenovaCacheELeadsPedemPermissao()

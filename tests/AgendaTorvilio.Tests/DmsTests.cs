@@ -6,23 +6,9 @@ using Xunit;
 namespace AgendaTorvilio.Tests
 {
     // Chamadas do DMS pelo stand-in simples do back-end: cada uma registrada em REQUISICAO e respondida com sucesso, sem linhas.
-    public class DmsTests : IDisposable
+    public class DmsTests : ComServidor
     {
-        readonly string pasta = Path.Combine(Path.GetTempPath(), "agenda-dms-" + Guid.NewGuid().ToString("N"));
-        readonly Servidor.Servidor servidor;
         Aplicacao app;
-
-        public DmsTests()
-        {
-            servidor = Servidor.Servidor.Inicia(0, pasta);
-            Environment.SetEnvironmentVariable("AGENDA_URL_SERVICOS", servidor.UrlBase);
-        }
-
-        public void Dispose()
-        {
-            servidor.Para();
-            Directory.Delete(pasta, true);
-        }
 
         Aplicacao Entra(TModuloApp modulo)
         {
@@ -35,7 +21,7 @@ namespace AgendaTorvilio.Tests
         void Confere(bool ok, string endpoint, string trecho)
         {
             Assert.True(ok, app.getMensagemErro());
-            string r = (string)Ambiente.Sql(servidor, "select ENDPOINT || ' ' || JSON from REQUISICAO order by ID desc limit 1");
+            string r = (string)Sql("select ENDPOINT || ' ' || JSON from REQUISICAO order by ID desc limit 1");
             Assert.StartsWith("comandos/" + endpoint.ToLowerInvariant() + ".ashx {", r);
             Assert.Contains(trecho, r);
         }
@@ -52,7 +38,7 @@ namespace AgendaTorvilio.Tests
             Confere(!app.BuscaListaAgendamentos("1,2", "3", "01/06/2026", "30/06/2026", 1, 1, 5).Erro, "BuscaListaAgendamentos", "\"Usuario\":7");
             Confere(!app.BuscaDadosAgendaOficinaDMS(1, 1, 5).Erro, "BuscaDadosAgendaOficinaDMS", "\"Contato\":5");
             Confere(!app.AtualizaAgendaOficinaDMS(1, 1, 5, 100, "S", "N", "9BWCHASSI01").Erro, "AtualizaAgendaOficinaDMS", "\"IdEmpresa\":1,");
-            Assert.Contains("\"UsuarioAcao\":7", (string)Ambiente.Sql(servidor, "select max(JSON) from REQUISICAO where ENDPOINT like '%oficinadms%'"));
+            Assert.Contains("\"UsuarioAcao\":7", (string)Sql("select max(JSON) from REQUISICAO where ENDPOINT like '%oficinadms%'"));
             Confere(app.IncluiAgendamentoDMS(1, 1, 3, 2, new DateTime(2026, 6, 1, 9, 0, 0), new DateTime(2026, 6, 1, 10, 0, 0), "Troca de cabos", 40, "ABC-1D23", "9BWCHASSI01", 4, 1),
                 "IncluiAgendamentoDMS", "\"Placa\":\"ABC1D23\"");
             Confere(app.CancelaAgendamento(1, 1, 5), "CancelaAgendamento", "\"Contato\":5");

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using Android.Widget;
 using Componentes;
 using Plugin.Vibrate;
@@ -71,23 +70,20 @@ namespace AgendaTorvilio.Tests
         [Fact]
         public void DatePickerComDataVazia()
         {
-            Type t = typeof(Utils).Assembly.GetType("Componentes.ExtendedDatePicker");
-            var dp = (DatePicker)Activator.CreateInstance(t);
-            PropertyInfo data = t.GetProperty("NullableDate");
-            dp.Format = "dd/MM/yyyy";
+            var dp = new ExtendedDatePicker { Format = "dd/MM/yyyy" };
 
-            data.SetValue(dp, null);
+            dp.NullableDate = null;
             Assert.Equal("Selecione...", dp.Format);
-            data.SetValue(dp, new DateTime(2024, 3, 15));
+            dp.NullableDate = new DateTime(2024, 3, 15);
             Assert.Equal(("dd/MM/yyyy", new DateTime(2024, 3, 15)), (dp.Format, dp.Date));
 
-            t.GetMethod("OnLongPressed").Invoke(dp, null);
-            Assert.Equal(("Selecione...", null), (dp.Format, data.GetValue(dp)));
+            dp.OnLongPressed();
+            Assert.Equal(("Selecione...", (DateTime?)null), (dp.Format, dp.NullableDate));
 
             dp.Focus();
             dp.Date = new DateTime(2024, 4, 1);
             dp.Unfocus();
-            Assert.Equal(new DateTime(2024, 4, 1), data.GetValue(dp));
+            Assert.Equal(new DateTime(2024, 4, 1), dp.NullableDate);
             Assert.Equal("dd/MM/yyyy", dp.Format);
         }
 

@@ -1,40 +1,18 @@
 using System;
 using System.IO;
 using Componentes;
-using Microsoft.Data.Sqlite;
 using Xunit;
 
 namespace AgendaTorvilio.Tests
 {
     // Chamadas do Aplicacao ao back-end stand-in (stubs/Servidor), iniciado por teste numa porta livre.
-    public class ServidorTests : IDisposable
+    public class ServidorTests : ComServidor
     {
-        readonly string pasta = Path.Combine(Path.GetTempPath(), "agenda-servidor-" + Guid.NewGuid().ToString("N"));
-        readonly Servidor.Servidor servidor;
         readonly Aplicacao app;
 
         public ServidorTests()
         {
-            servidor = Servidor.Servidor.Inicia(0, pasta);
-            Environment.SetEnvironmentVariable("AGENDA_URL_SERVICOS", servidor.UrlBase);
             app = Ambiente.NovoApp(TModuloApp.Geral);
-        }
-
-        public void Dispose()
-        {
-            servidor.Para();
-            Directory.Delete(pasta, true);
-        }
-
-        object Sql(string comando)
-        {
-            using (SqliteConnection c = new SqliteConnection("Data Source=" + servidor.CaminhoBanco + ";Pooling=False"))
-            {
-                c.Open();
-                SqliteCommand cmd = c.CreateCommand();
-                cmd.CommandText = comando;
-                return cmd.ExecuteScalar();
-            }
         }
 
         bool Entra(string login, string senha)
@@ -129,16 +107,16 @@ namespace AgendaTorvilio.Tests
         }
 
         [Fact]
-        public void S3EnviaEApaga()
+        public async System.Threading.Tasks.Task S3EnviaEApaga()
         {
             Assert.True(Entra("admin", "1234"));
             Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_S3", servidor.UrlBase.Replace("agenda/", ""));
             string arquivo = Path.Combine(pasta, "s3", "agenda-torvilio", "fotos", "show.jpg");
 
-            Assert.True(app.AmazonUpload("fotos/show.jpg", new MemoryStream(new byte[] { 1, 2, 3 })).Result);
+            Assert.True(await app.AmazonUpload("fotos/show.jpg", new MemoryStream(new byte[] { 1, 2, 3 })));
             Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(arquivo));
 
-            Assert.True(app.AmazonDelete("fotos/show.jpg").Result);
+            Assert.True(await app.AmazonDelete("fotos/show.jpg"));
             Assert.False(File.Exists(arquivo));
         }
     }

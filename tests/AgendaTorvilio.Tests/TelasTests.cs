@@ -9,23 +9,13 @@ using Xunit;
 namespace AgendaTorvilio.Tests
 {
     // As telas do app no aparelho stand-in (stubs/Emulador) contra o back-end stand-in (stubs/Servidor).
-    public class TelasTests : IDisposable
+    public class TelasTests : ComServidor
     {
-        readonly string pasta = Path.Combine(Path.GetTempPath(), "agenda-telas-" + Guid.NewGuid().ToString("N"));
-        readonly Servidor.Servidor servidor;
         readonly Componentes.Aplicacao app;
 
         public TelasTests()
         {
-            servidor = Servidor.Servidor.Inicia(0, pasta);
-            Environment.SetEnvironmentVariable("AGENDA_URL_SERVICOS", servidor.UrlBase);
             app = Ambiente.NovoApp(Componentes.TModuloApp.Geral);
-        }
-
-        public void Dispose()
-        {
-            servidor.Para();
-            Directory.Delete(pasta, true);
         }
 
         // Número do último elemento tocável antes do texto na tela
@@ -91,11 +81,11 @@ namespace AgendaTorvilio.Tests
             ap.EsperaTexto("CTG Porteira Aberta");
             const string inclui = "insert into CAD_AGENDA (BANDA, CLIENTE, CONTRATO, DATA, EXCLUIDO, LOCAL) values (11, 5011, 0, ";
 
-            Ambiente.Sql(servidor, inclui + "'2026-09-05 21:00:00', 'N', 'Baile da Primavera')");
+            Sql(inclui + "'2026-09-05 21:00:00', 'N', 'Baile da Primavera')");
             ap.Executa("atualiza");
             Assert.Contains("05/09/2026 - sábado", ap.EsperaTexto("Baile da Primavera"));
 
-            Ambiente.Sql(servidor, inclui + "'2026-10-10 21:00:00', 'N', 'Festa da Uva')");
+            Sql(inclui + "'2026-10-10 21:00:00', 'N', 'Festa da Uva')");
             ap.Executa("retoma");
             Assert.Contains("10/10/2026 - sábado", ap.EsperaTexto("Festa da Uva"));
         }
@@ -118,7 +108,7 @@ namespace AgendaTorvilio.Tests
         [Fact]
         public void SemBandaOFiltroAvisa()
         {
-            Ambiente.Sql(servidor, "delete from GER_USUARIO_BANDA where ID_USUARIO = 2");
+            Sql("delete from GER_USUARIO_BANDA where ID_USUARIO = 2");
             Aparelho ap = Agenda("carla", "4321");
             string tela = ap.EsperaTexto("Olá, carla");
             Assert.Contains("!! Aviso: Não foram encontrados dados para seleção.", ap.Executa("toca " + N(tela, "Filtro")));
@@ -140,7 +130,7 @@ namespace AgendaTorvilio.Tests
             tela = ap.Executa("toca 3");
             Assert.StartsWith("== MainPage ==", tela);
             Assert.Contains("20/08/2026 - quinta-feira", ap.EsperaTexto("Teatro Municipal"));
-            Assert.Equal("11 5011 0 N", Ambiente.Sql(servidor, "select BANDA || ' ' || CLIENTE || ' ' || CONTRATO || ' ' || EXCLUIDO from CAD_AGENDA where LOCAL = 'Teatro Municipal'"));
+            Assert.Equal("11 5011 0 N", Sql("select BANDA || ' ' || CLIENTE || ' ' || CONTRATO || ' ' || EXCLUIDO from CAD_AGENDA where LOCAL = 'Teatro Municipal'"));
         }
 
         [Fact]
