@@ -165,8 +165,6 @@ namespace Emulador
                     return cp.Content == null ? new Element[0] : new Element[] { cp.Content };
                 case ContentView cv:
                     return cv.Content == null ? new Element[0] : new Element[] { cv.Content };
-                case ScrollView sv:
-                    return sv.Content == null ? new Element[0] : new Element[] { sv.Content };
                 case Layout<View> l:
                     return l.Children;
                 case ListView lv:

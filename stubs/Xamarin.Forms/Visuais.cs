@@ -138,17 +138,6 @@ namespace Xamarin.Forms
 		public bool HasShadow { get; set; } = true;
 	}
 
-	[ContentProperty("Content")]
-	public class ScrollView : Layout
-	{
-		View conteudo;
-		public View Content
-		{
-			get { return conteudo; }
-			set { if (conteudo != null) conteudo.Parent = null; conteudo = value; if (value != null) value.Parent = this; }
-		}
-	}
-
 	public class Label : View
 	{
 		public static readonly BindableProperty TextProperty = BindableProperty.Create("Text", typeof(string), typeof(Label));
