@@ -93,6 +93,7 @@ namespace Componentes
 			try
 			{
 				HttpPost(UrlBase + "/comandos/retornadados.ashx", "");
+				IpAtivo = getMensagemErro() == "";
 			}
 			catch
 			{

@@ -73,6 +73,16 @@ namespace AgendaTorvilio.Tests
         }
 
         [Fact]
+        public void InternetAtivaSoQuandoOServidorResponde()
+        {
+            app.ut.UrlBase = servidor.UrlBase;
+            Assert.True(app.ut.InternetAtiva());
+
+            app.ut.UrlBase = "http://127.0.0.1:1/agenda";
+            Assert.False(app.ut.InternetAtiva());
+        }
+
+        [Fact]
         public void SessaoDerrubadaEntraDeNovo()
         {
             Assert.True(Entra("admin", "1234"));
