@@ -92,6 +92,7 @@ namespace Componentes
 			var IpAtivo = true;
 			try
 			{
+				getMensagemErro();
 				HttpPost(UrlBase + "/comandos/retornadados.ashx", "");
 				IpAtivo = getMensagemErro() == "";
 			}

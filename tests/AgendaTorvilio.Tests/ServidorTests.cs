@@ -78,6 +78,9 @@ namespace AgendaTorvilio.Tests
             app.ut.UrlBase = servidor.UrlBase;
             Assert.True(app.ut.InternetAtiva());
 
+            Assert.Null(app.ut.DescomprimirString("<html>"));    // erro antigo que ninguém leu
+            Assert.True(app.ut.InternetAtiva());
+
             app.ut.UrlBase = "http://127.0.0.1:1/agenda";
             Assert.False(app.ut.InternetAtiva());
         }
