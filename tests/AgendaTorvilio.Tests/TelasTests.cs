@@ -31,6 +31,11 @@ namespace AgendaTorvilio.Tests
             return Aparelho.Inicia();
         }
 
+        static ListView Lista()
+        {
+            return (ListView)((NavigationPage)Application.Current.MainPage).CurrentPage.FindByName("lista");
+        }
+
         [Fact]
         public void IniciaNoLoginSemUsuarioENaAgendaComLoginGuardado()
         {
@@ -68,8 +73,7 @@ namespace AgendaTorvilio.Tests
             Assert.Matches(@"Banda Estrela[\s\S]*30/05/2026 - sábado\s+Clube Harmonia[\s\S]*13/06/2026 - sábado\s+Montenegro Salão Paroquial[\s\S]*04/07/2026 - sábado\s+CTG Porteira Aberta", tela);
             Assert.DoesNotContain("Festa cancelada", tela);
 
-            var lista = (ListView)((NavigationPage)Application.Current.MainPage).CurrentPage.FindByName("lista");
-            Func<int, Color> corDoLocal = i => ((Label)((StackLayout)((ViewCell)lista.TemplatedItems[i]).View).Children[1]).TextColor;
+            Func<int, Color> corDoLocal = i => ((Label)((StackLayout)((ViewCell)Lista().TemplatedItems[i]).View).Children[1]).TextColor;
             Assert.Equal(Color.FromHex("#000000"), corDoLocal(0));
             Assert.Equal(Color.FromHex("#003399"), corDoLocal(1));
         }
@@ -88,6 +92,10 @@ namespace AgendaTorvilio.Tests
             Sql(inclui + "'2026-10-10 21:00:00', 'N', 'Festa da Uva')");
             ap.Executa("retoma");
             Assert.Contains("10/10/2026 - sábado", ap.EsperaTexto("Festa da Uva"));
+
+            servidor.Para();
+            Assert.Contains("!! Aviso: Internet não disponível no momento.", ap.Executa("atualiza"));
+            Assert.False(Lista().IsRefreshing);
         }
 
         [Fact]
@@ -112,6 +120,11 @@ namespace AgendaTorvilio.Tests
             Aparelho ap = Agenda("carla", "4321");
             string tela = ap.EsperaTexto("Olá, carla");
             Assert.Contains("!! Aviso: Não foram encontrados dados para seleção.", ap.Executa("toca " + N(tela, "Filtro")));
+
+            ap.Executa("ok");
+            ap.Executa("retoma");
+            Assert.StartsWith("== MainPage ==", ap.Executa("atualiza"));
+            Assert.False(Lista().IsRefreshing);
         }
 
         [Fact]

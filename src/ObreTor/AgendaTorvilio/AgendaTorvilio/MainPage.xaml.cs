@@ -181,10 +181,15 @@ namespace AgendaTorvilio
         {
             if (app.Configuracoes.IdUsuario <= 0)
                 return; // Usuario nao carregado ainda
+            if (idBandaIdx < 0)
+            {
+                this.lista.IsRefreshing = false;
+                return; // Bandas nao carregadas ainda, ou usuario sem banda
+            }
 
             progress.IsVisible = true;
             string lcMensagemErro = "";
-            this.operacaook = false;
+            bool operacaook = false;
 
             new System.Threading.Thread(new System.Threading.ThreadStart(() =>
             {
@@ -211,17 +216,20 @@ namespace AgendaTorvilio
                         }
                         else
                         {
-                            this.operacaook = true;
+                            operacaook = true;
                         }
                     }
                 }
+                else
+                    lcMensagemErro = app.getMensagemErro();
 
                 // Processa retorno no MainThread
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     progress.IsVisible = false;
+                    this.lista.IsRefreshing = false;
 
-                    if (this.operacaook == false)
+                    if (operacaook == false)
                     {
                         app.ut.MensagemAviso(lcMensagemErro);
                         return;
@@ -249,7 +257,6 @@ namespace AgendaTorvilio
                         }
                     }
 
-					this.lista.IsRefreshing = false;
                     if (listAgendamentos.Count > 0)
                     {
                         this.lista.ItemsSource = null;
