@@ -882,6 +882,7 @@ namespace Componentes
 		{
 			string retorno = "";
 			int contagem = 0;
+			string mensagemAnterior = lcMensagemErro;
 
 			while (contagem < 3)
 			{
@@ -919,6 +920,7 @@ namespace Componentes
 					continue;
 				}
 
+				lcMensagemErro = mensagemAnterior; // a nova tentativa recebeu: a falha anterior não vale
 				break;
 			}
 
@@ -2328,7 +2330,7 @@ namespace Componentes
 
 			if (!Utils.StringEmpty(mensagem))
 			{
-				url = url + "&text=" + mensagem.Replace(" ", "%20");
+				url = url + "&text=" + Uri.EscapeDataString(mensagem);
 			}
 
 			Device.OpenUri(new Uri(url));
@@ -2523,7 +2525,7 @@ namespace Componentes
 				}
 
 
-				if (Pos(".PRECO_GARANTIA,", sPfTexto) > 0)
+				if (Pos(".PRECO_GARANTIA", sPfTexto) > 0)
 				{
 					sPfAlias = Trim(Copy(sPfTexto, Pos(".PRECO_GARANTIA", sPfTexto) - 4, 4));
 					while (Pos(" ", sPfAlias) > 0 || Pos("(", sPfAlias) > 0)
@@ -2703,8 +2705,8 @@ namespace Componentes
 						Texto = " (" + Trim(Texto);
 						Pos1 = Pos("LEFT", UpperCase(Texto));
 
-						if (Pos1 == 0 || ((Pos("RIGTH", UpperCase(Texto)) < Pos1) && Pos("RIGTH", UpperCase(Texto)) > 0))
-							Pos1 = Pos("RIGTH", UpperCase(Texto));
+						if (Pos1 == 0 || ((Pos("RIGHT", UpperCase(Texto)) < Pos1) && Pos("RIGHT", UpperCase(Texto)) > 0))
+							Pos1 = Pos("RIGHT", UpperCase(Texto));
 
 						if (Pos1 == 0 || ((Pos("INNER", UpperCase(Texto)) < Pos1) && Pos("INNER", UpperCase(Texto)) > 0))
 							Pos1 = Pos("INNER", UpperCase(Texto));
@@ -2751,7 +2753,7 @@ namespace Componentes
 									|| (Pos("MIN", UpperCase(pcTexto)) > 0
 									&& Pos("(", Trim(Copy(pcTexto, Pos("MIN", UpperCase(pcTexto)) + 3, Length(pcTexto)))) == 1)
 									|| (Pos("COUNT", UpperCase(pcTexto)) > 0
-									&& Pos("(", Trim(Copy(pcTexto, Pos("COUNT", UpperCase(pcTexto)) + 3, Length(pcTexto)))) == 1))
+									&& Pos("(", Trim(Copy(pcTexto, Pos("COUNT", UpperCase(pcTexto)) + 5, Length(pcTexto)))) == 1))
 					{
 						if (Pos("MAX", UpperCase(pcTexto)) > 0
 						 && Pos("(", Trim(Copy(pcTexto, Pos("MAX", UpperCase(pcTexto)) + 3, Length(pcTexto)))) == 1
@@ -2870,31 +2872,31 @@ namespace Componentes
 						}
 
 						if (Pos("COUNT", UpperCase(pcTexto)) > 0
-						 && Pos("(", Trim(Copy(pcTexto, Pos("COUNT", UpperCase(pcTexto)) + 4, Length(pcTexto)))) == 1
-						 && Pos("SELECT", UpperCase(Trim(Copy(pcTexto, Pos("COUNT", UpperCase(pcTexto)) + 4, Length(pcTexto))))) > 0)
+						 && Pos("(", Trim(Copy(pcTexto, Pos("COUNT", UpperCase(pcTexto)) + 5, Length(pcTexto)))) == 1
+						 && Pos("SELECT", UpperCase(Trim(Copy(pcTexto, Pos("COUNT", UpperCase(pcTexto)) + 5, Length(pcTexto))))) > 0)
 						{
-							if (Pos("SELECT", UpperCase(Trim(Copy(pcTexto, Pos("COUNT", UpperCase(pcTexto)) + 4, Length(pcTexto)))))
-							< Pos(")", Trim(Copy(pcTexto, Pos("COUNT", UpperCase(pcTexto)) + 4, Length(pcTexto))))
-							|| (NumStr(Trim(Copy(Trim(Copy(pcTexto, Pos("COUNT", UpperCase(pcTexto)) + 3, Length(pcTexto))), 1,
-													Pos("SELECT", UpperCase(Trim(Copy(pcTexto, Pos("COUNT", UpperCase(pcTexto)) + 3, Length(pcTexto)))))))
-													, '(') > NumStr(Trim(Copy(Trim(Copy(pcTexto, Pos("COUNT", UpperCase(pcTexto)) + 3, Length(pcTexto))), 1,
-													Pos("SELECT", UpperCase(Trim(Copy(pcTexto, Pos("COUNT", UpperCase(pcTexto)) + 3, Length(pcTexto)))))))
+							if (Pos("SELECT", UpperCase(Trim(Copy(pcTexto, Pos("COUNT", UpperCase(pcTexto)) + 5, Length(pcTexto)))))
+							< Pos(")", Trim(Copy(pcTexto, Pos("COUNT", UpperCase(pcTexto)) + 5, Length(pcTexto))))
+							|| (NumStr(Trim(Copy(Trim(Copy(pcTexto, Pos("COUNT", UpperCase(pcTexto)) + 5, Length(pcTexto))), 1,
+													Pos("SELECT", UpperCase(Trim(Copy(pcTexto, Pos("COUNT", UpperCase(pcTexto)) + 5, Length(pcTexto)))))))
+													, '(') > NumStr(Trim(Copy(Trim(Copy(pcTexto, Pos("COUNT", UpperCase(pcTexto)) + 5, Length(pcTexto))), 1,
+													Pos("SELECT", UpperCase(Trim(Copy(pcTexto, Pos("COUNT", UpperCase(pcTexto)) + 5, Length(pcTexto)))))))
 													, ')') + 1
-								 && Pos("FROM", UpperCase(Trim(Copy(Trim(Copy(pcTexto, Pos("COUNT", UpperCase(pcTexto)) + 3, Length(pcTexto))), 1,
-													Pos("SELECT", UpperCase(Trim(Copy(pcTexto, Pos("COUNT", UpperCase(pcTexto)) + 3, Length(pcTexto))))))))) == 0)
+								 && Pos("FROM", UpperCase(Trim(Copy(Trim(Copy(pcTexto, Pos("COUNT", UpperCase(pcTexto)) + 5, Length(pcTexto))), 1,
+													Pos("SELECT", UpperCase(Trim(Copy(pcTexto, Pos("COUNT", UpperCase(pcTexto)) + 5, Length(pcTexto))))))))) == 0)
 								)
 							{
 								pcAlias = "COUNT";
 							}
 							else
 							{
-								if (Pos("COUNT", UpperCase(pcTexto)) > 0 && Pos("(", Trim(Copy(pcTexto, Pos("COUNT", UpperCase(pcTexto)) + 4, Length(pcTexto)))) == 1)
+								if (Pos("COUNT", UpperCase(pcTexto)) > 0 && Pos("(", Trim(Copy(pcTexto, Pos("COUNT", UpperCase(pcTexto)) + 5, Length(pcTexto)))) == 1)
 									pcTexto = StringReplace(pcTexto, "COUNT", "SUBSTITUICO", true);
 							}
 						}
 						else
 						{
-							if (Pos("COUNT", UpperCase(pcTexto)) > 0 && Pos("(", Trim(Copy(pcTexto, Pos("COUNT", UpperCase(pcTexto)) + 4, Length(pcTexto)))) == 1)
+							if (Pos("COUNT", UpperCase(pcTexto)) > 0 && Pos("(", Trim(Copy(pcTexto, Pos("COUNT", UpperCase(pcTexto)) + 5, Length(pcTexto)))) == 1)
 								pcTexto = StringReplace(pcTexto, "COUNT", "SUBSTITUICO", true);
 						}
 
@@ -2963,7 +2965,7 @@ namespace Componentes
 							while (!Utils.StringEmpty(Trim(pcTabela)))
 							{
 								if (UpperCase(Copy(pcTabela, 1, Pos(" ", pcTabela) - 1)) == "LEFT"
-								 || UpperCase(Copy(pcTabela, 1, Pos(" ", pcTabela) - 1)) == "RIGTH"
+								 || UpperCase(Copy(pcTabela, 1, Pos(" ", pcTabela) - 1)) == "RIGHT"
 								 || UpperCase(Copy(pcTabela, 1, Pos(" ", pcTabela) - 1)) == "INNER"
 								 || UpperCase(Copy(pcTabela, 1, Pos(" ", pcTabela) - 1)) == "FULL")
 								{
@@ -2975,21 +2977,21 @@ namespace Componentes
 									ParFecha = 0;
 									for (int J = 0; J < pcTabela.Length; J++)
 									{
-										if (pcTabela[I] == '(')
+										if (pcTabela[J] == '(')
 										{
 											if (ParAberto == 0)
 											{
-												Pos1 = I;
+												Pos1 = J;
 											}
 											ParAberto = ParAberto + 1;
 										}
 
-										if (pcTabela[I] == ')')
+										if (pcTabela[J] == ')')
 											ParFecha = ParFecha + 1;
 
 										if (ParFecha == ParAberto && ParFecha > 0)
 										{
-											pcTabela = StringReplace(pcTabela, Copy(pcTabela, Pos1, 1 - Pos1), " ", true);
+											pcTabela = StringReplace(pcTabela, Copy(pcTabela, Pos1 + 1, J - Pos1 + 1), " ", true);
 											break;
 										}
 									}

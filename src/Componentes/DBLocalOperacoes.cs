@@ -25,26 +25,30 @@ namespace Componentes
             {
                 cmd.CommandText = comandoSQL;
                 SqliteDataReader rdr = cmd.ExecuteReader();
-
-                for (int i = 0; i < rdr.FieldCount; i++)
+                try
                 {
-                    dt.Columns.Add(rdr.GetName(i), TipoColuna(rdr.GetDataTypeName(i)));
-                }
-
-                while (rdr.Read())
-                {
-                    DataRow row = dt.NewRow();
                     for (int i = 0; i < rdr.FieldCount; i++)
                     {
-                        object valor = rdr.GetValue(i);
-                        if (valor != DBNull.Value)
-                            valor = Convert.ChangeType(valor, dt.Columns[i].DataType, CultureInfo.InvariantCulture);
-                        row[i] = valor;
+                        dt.Columns.Add(rdr.GetName(i), TipoColuna(rdr.GetDataTypeName(i)));
                     }
-                    dt.Rows.Add(row);
-                }
 
-                rdr.Close();
+                    while (rdr.Read())
+                    {
+                        DataRow row = dt.NewRow();
+                        for (int i = 0; i < rdr.FieldCount; i++)
+                        {
+                            object valor = rdr.GetValue(i);
+                            if (valor != DBNull.Value)
+                                valor = Convert.ChangeType(valor, dt.Columns[i].DataType, CultureInfo.InvariantCulture);
+                            row[i] = valor;
+                        }
+                        dt.Rows.Add(row);
+                    }
+                }
+                finally
+                {
+                    rdr.Close();
+                }
             }
 
             dt.AcceptChanges();

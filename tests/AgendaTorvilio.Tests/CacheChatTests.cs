@@ -106,6 +106,8 @@ public class CacheChatTests : ComServidor
         dbo.ExecutaComando("update GER_HORARIO set HORA1_INI = '1900-01-01 00:00:00', HORA1_FIM = '1900-01-01 23:59:59', HORA2_INI = null, HORA2_FIM = null");
         Assert.True(app.DepartamentoEmExpediente(1));
         dbo.ExecutaComando("update GER_HORARIO set HORA1_FIM = '1900-01-01 00:00:00'");
+        Assert.Equal(DateTime.Now.DayOfWeek != DayOfWeek.Saturday && DateTime.Now.DayOfWeek != DayOfWeek.Sunday, app.DepartamentoEmExpediente(1)); // 24h de segunda a sexta
+        dbo.ExecutaComando("update GER_HORARIO set HORA1_INI = '1900-01-01 12:00:00', HORA1_FIM = '1900-01-01 12:00:00'");
         Assert.False(app.DepartamentoEmExpediente(1));
         Assert.False(app.DepartamentoEmExpediente(9));
     }

@@ -41,7 +41,7 @@ namespace AgendaTorvilio.Tests
             Assert.Equal(new[] { "Aviso", "Tudo certo", "OK" }, new[] { Hospedeiro.Alertas[0].Titulo, Hospedeiro.Alertas[0].Mensagem, Hospedeiro.Alertas[0].Cancelar });
             Assert.Equal(new[] { "Salvo", "Telefone não informado", "Telefone não informado" }, Toast.Mostrados);
             Assert.Equal(new[] { TimeSpan.FromMilliseconds(150) }, CrossVibrate.Vibracoes);
-            Assert.Equal(new[] { "https://api.whatsapp.com/send?phone=+5511987654321&text=Olá%20banda", "tel:1133334444" },
+            Assert.Equal(new[] { "https://api.whatsapp.com/send?phone=+5511987654321&text=Ol%C3%A1%20banda", "tel:1133334444" },
                 Hospedeiro.UrisAbertas.Select(u => u.OriginalString));
         }
 
@@ -85,6 +85,22 @@ namespace AgendaTorvilio.Tests
             dp.Unfocus();
             Assert.Equal(new DateTime(2024, 4, 1), dp.NullableDate);
             Assert.Equal("dd/MM/yyyy", dp.Format);
+
+            // Pelo binding, o valor chega sem passar pelo setter
+            var origem = new ComData { Data = new DateTime(2024, 5, 2) };
+            dp.SetBinding(ExtendedDatePicker.NullableDateProperty, new Binding("Data"));
+            dp.BindingContext = origem;
+            origem.Data = null;
+            Assert.Equal("Selecione...", dp.Format);
+            origem.Data = new DateTime(2024, 6, 3);
+            Assert.Equal(("dd/MM/yyyy", new DateTime(2024, 6, 3)), (dp.Format, dp.Date));
+        }
+
+        class ComData : System.ComponentModel.INotifyPropertyChanged
+        {
+            DateTime? data;
+            public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+            public DateTime? Data { get { return data; } set { data = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs("Data")); } }
         }
 
         [Fact]

@@ -83,6 +83,23 @@ namespace AgendaTorvilio.Tests
 
             app.ut.UrlBase = "http://127.0.0.1:1/agenda";
             Assert.False(app.ut.InternetAtiva());
+
+            // Um servidor que derruba a primeira tentativa do HttpPost e responde à segunda
+            var instavel = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            instavel.Start();
+            var respostas = System.Threading.Tasks.Task.Run(() =>
+            {
+                instavel.AcceptSocket().Close();
+                using (var s = instavel.AcceptSocket())
+                {
+                    s.Receive(new byte[4096]);
+                    s.Send(System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 2\r\nConnection: close\r\n\r\nOK"));
+                }
+            });
+            app.ut.UrlBase = "http://127.0.0.1:" + ((System.Net.IPEndPoint)instavel.LocalEndpoint).Port + "/agenda";
+            Assert.True(app.ut.InternetAtiva());
+            respostas.Wait();
+            instavel.Stop();
         }
 
         [Fact]
@@ -106,9 +123,10 @@ namespace AgendaTorvilio.Tests
             Assert.False(Entra("admin", "1234"));
             Assert.True(Entra("admin", "nova"));
 
-            Assert.True(app.ResetarSenha("admin"));
-            Assert.True(Entra("admin", "casa"));
-            Assert.False(app.ResetarSenha("ninguem"));
+            Assert.True(app.ResetarSenha("admin", out string provisoria));
+            Assert.False(Entra("admin", "casa"));
+            Assert.True(Entra("admin", provisoria));
+            Assert.False(app.ResetarSenha("ninguem", out _));
 
             Assert.True(app.IncluiUsuarioConcessionaria(1, "Joana Lima", "joana", "abc", 1, "529.982.247-25", null, "(51) 98888-0000"));
             Assert.False(app.IncluiUsuarioConcessionaria(1, "Outra Joana", "joana", "xyz", 1, null, null, null));

@@ -75,6 +75,22 @@ public class UtilsTests
     }
 
     [Fact]
+    public void CompatBancoReescreveJoinsESubselectsAgregadosParaSQLServer()
+    {
+        Assert.Equal("select A.NOME from CAD_CLIENTE A inner join CAD_AGENDA B on (A.CLIENTE = B.CLIENTE) right join CAD_BANDA C on (C.BANDA = B.BANDA) where C.BANDA = 11",
+            ut.CompatBanco("select A.NOME from CAD_CLIENTE A inner join CAD_AGENDA B on A.CLIENTE = B.CLIENTE right join CAD_BANDA C on C.BANDA = B.BANDA where C.BANDA = 11", TTipoBanco.SQLSERVER));
+
+        Assert.Equal("select A.NOME, COUNT((T1.VALOR)) QTD from CAD_CLIENTE A  left outer join (select B.CLIENTE,  B.CONTRATO  VALOR from CAD_AGENDA B) T1 on ( T1.CLIENTE = A.CLIENTE)group by A.NOME",
+            ut.CompatBanco("select A.NOME, count((select B.CONTRATO from CAD_AGENDA B where B.CLIENTE = A.CLIENTE)) QTD from CAD_CLIENTE A group by A.NOME", TTipoBanco.SQLSERVER));
+
+        // A tabela ligada por "on (...)" dentro do subselect não é tomada pelo alias externo
+        Assert.Equal("select A.NOME, SUM((T1.VALOR)) QTD from CAD_CLIENTE A  left outer join (select B.CLIENTE,  B.CONTRATO  VALOR from CAD_AGENDA B left join CAD_CONTRATO C on(C.ID = B.CONTRATO) where C.TIPO = B.TIPO) T1 on ( T1.CLIENTE = A.CLIENTE)group by A.NOME",
+            ut.CompatBanco("select A.NOME, sum((select B.CONTRATO from CAD_AGENDA B left join CAD_CONTRATO C on (C.ID = B.CONTRATO) where C.TIPO = B.TIPO and B.CLIENTE = A.CLIENTE)) QTD from CAD_CLIENTE A group by A.NOME", TTipoBanco.SQLSERVER));
+
+        Assert.Contains("PEC_TABELA_PRECO_ITEM ZZY", ut.CompatBanco("select A.ITEM_ESTOQUE, A.PRECO_GARANTIA from PEC_ITEM_ESTOQUE A", TTipoBanco.SQLSERVER));
+    }
+
+    [Fact]
     public void ParcelasRespeitamValorMinimo()
     {
         TParcela p = ut.BuscaDadosParcela(3, 100, 50, 0);

@@ -49,7 +49,7 @@ namespace Componentes
                 "NullableDate",
                 typeof(DateTime?),
                 typeof(ExtendedDatePicker),
-                null, propertyChanged: null);
+                null, propertyChanged: (b, antigo, novo) => ((ExtendedDatePicker)b).UpdateDate());
         public DateTime? NullableDate
         {
             get

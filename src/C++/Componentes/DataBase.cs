@@ -89,7 +89,7 @@ namespace Componentes
             }
             catch
             {
-                return null;
+                throw;
             }
         }
 

@@ -4266,7 +4266,8 @@ namespace Componentes
             return lretorno;
         }
 
-        public bool ResetarSenha(string login)
+        // novaSenha: senha provisória aleatória, que quem pediu o reset repassa ao usuário
+        public bool ResetarSenha(string login, out string novaSenha)
         {
 
             TResetarSenha r;
@@ -4279,7 +4280,8 @@ namespace Componentes
 
             r.Dominio = this.configApp.DominioLogin;
             r.Login = login;
-            r.NovaSenha = ut.CriptografaSenha("casa");
+            novaSenha = Convert.ToHexString(System.Security.Cryptography.RandomNumberGenerator.GetBytes(5)).ToLowerInvariant();
+            r.NovaSenha = ut.CriptografaSenha(novaSenha);
 
 
 
@@ -4934,6 +4936,13 @@ namespace Componentes
 
             DateTime lcAgora;
             lcAgora = DateTime.Now;
+
+            // De segunda a sexta, 00:00 às 00:00 é 24h (como em MontaTextoExpedienteDepartamento)
+            if (campoHora == "ID_HORARIO_SEMANA" && dt.Rows[0]["HORA1_INI"] != DBNull.Value && dt.Rows[0]["HORA1_FIM"] != DBNull.Value
+                && hrIni1.TimeOfDay == TimeSpan.Zero && hrFim1.TimeOfDay == TimeSpan.Zero)
+            {
+                return true;
+            }
 
             if (TimeSpan.Compare(hrIni1.TimeOfDay, lcAgora.TimeOfDay) <= 0 && TimeSpan.Compare(lcAgora.TimeOfDay, hrFim1.TimeOfDay) < 0)
             {
