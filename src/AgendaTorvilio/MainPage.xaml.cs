@@ -166,9 +166,9 @@ namespace AgendaTorvilio
 
             Componentes.ERPDataRow row = dtBandas.get(idBandaIdx);
 
-            var background = new actIncluiAgendamento(0, row["CLIBANDA"].ToString(), Convert.ToInt32(row["ID_BANDA"]));
-			background.OnAtualizaDados += HandleAgendamentoAtualizado;
-			Navigation.PushAsync(background);
+            var tela = new actIncluiAgendamento(0, row["CLIBANDA"].ToString(), Convert.ToInt32(row["ID_BANDA"]));
+			tela.OnAtualizaDados += HandleAgendamentoAtualizado;
+			Navigation.PushAsync(tela);
         }
 
 
@@ -366,9 +366,9 @@ namespace AgendaTorvilio
                 if (!app.ValidClick("age" + this.AGENDA.ToString()))
                     return;
 
-                var background = new actIncluiAgendamento(this.AGENDA, "", 0);
-				background.OnAtualizaDados += (OnAtualizaDados);
-				Application.Current.MainPage.Navigation.PushAsync(background);
+                var tela = new actIncluiAgendamento(this.AGENDA, "", 0);
+				tela.OnAtualizaDados += (OnAtualizaDados);
+				Application.Current.MainPage.Navigation.PushAsync(tela);
             }
 
         }

@@ -3837,18 +3837,18 @@ namespace Componentes
 
             res = new TResposta();
 
-            TFechaSessao resp = new TFechaSessao();
+            TFechaSessao r = new TFechaSessao();
 
-            resp.IdUsuario = Configuracoes.IdUsuario;
-            resp.SessionId = Configuracoes.SessionId;
-            resp.GravarLog = Configuracoes.LogAtivo;
+            r.IdUsuario = Configuracoes.IdUsuario;
+            r.SessionId = Configuracoes.SessionId;
+            r.GravarLog = Configuracoes.LogAtivo;
 
             if (this.Modulo == TModuloApp.ClienteFinal)
             {
-                resp.TokenId = Configuracoes.TokenId;
+                r.TokenId = Configuracoes.TokenId;
             }
 
-            resultado = HttpExecute("Comandos/FecharSessao.ashx", resp, false);
+            resultado = HttpExecute("Comandos/FecharSessao.ashx", r, false);
 
             if (resultado == null)
             {
@@ -3991,10 +3991,10 @@ namespace Componentes
 
             CarregaGravaConfiguracoes(TTipoConfiguracao.CARREGAR);
 
-            TResposta ress;
+            TResposta res;
             TIncluiAtendimento r;
 
-            ress = new TResposta();
+            res = new TResposta();
             r = new TIncluiAtendimento();
 
             r.GravarLog = Configuracoes.LogAtivo;
@@ -4027,21 +4027,21 @@ namespace Componentes
 
             if (resultado == null)
             {
-                ress.Erro = true;
-                ress.MensagemErro = getMensagemErro();
-                return ress;
+                res.Erro = true;
+                res.MensagemErro = getMensagemErro();
+                return res;
             }
 
-            ress = ut.FromJson<TResposta>(resultado);
+            res = ut.FromJson<TResposta>(resultado);
             lcMensagemErro = ut.getMensagemErro();
 
             if (!Utils.StringEmpty(lcMensagemErro))
             {
-                ress.Erro = true;
-                ress.MensagemErro = lcMensagemErro;
+                res.Erro = true;
+                res.MensagemErro = lcMensagemErro;
             }
 
-            return ress;
+            return res;
         }
 
         public bool IncluiAtendimentoDMS(int empresa, int revenda, string descricaoContato, double cliente, string modelo, string ativoPassivo,

@@ -418,7 +418,7 @@ namespace Componentes
 		{
 			char[] chave = ("<CHAVE_CRIPTOGRAFIA>").ToCharArray();
 			string Cmd = "";
-			System.Text.StringBuilder Retorno1 = new System.Text.StringBuilder();
+			System.Text.StringBuilder Retorno = new System.Text.StringBuilder();
 
 			Random semente = new Random();
 
@@ -428,14 +428,14 @@ namespace Componentes
 			if (Cmd.Length == 1)
 				Cmd = "0" + Cmd;
 
-			Retorno1.Append(Cmd);
+			Retorno.Append(Cmd);
 
 			int Ch = 0;
 
 			int Chave_Len = chave.Length;
-			for (int Texto_Len = 0; Texto_Len < Texto.Length; ++Texto_Len)
+			for (int i = 0; i < Texto.Length; ++i)
 			{
-				int Num = (Texto[Texto_Len] + KEY_256) % 255;
+				int Num = (Texto[i] + KEY_256) % 255;
 				if (Ch >= Chave_Len)
 				{
 					Ch = 1;
@@ -451,11 +451,11 @@ namespace Componentes
 
 				if (Cmd.Length == 1)
 					Cmd = "0" + Cmd;
-				Retorno1.Append(Cmd);
+				Retorno.Append(Cmd);
 				KEY_256 = Num;
 			}
 
-			return Retorno1.ToString();
+			return Retorno.ToString();
 		}
 
 		public string CriptografaSenha(string senha)
@@ -2652,7 +2652,7 @@ namespace Componentes
 		public string CompatBanco(string Texto, string BancoDados, int iPfRevenda = 1, bool bPfInicializa = false)
 		{
 			int Pos1 = 0;
-			int iPfErro = 0;
+			int iPfSubselect = 0;
 			int ParAberto = 0;
 			int ParFecha = 0;
 			int I = 0;
@@ -2666,7 +2666,7 @@ namespace Componentes
 			string pcAlias = "";
 			string[] sPfCampoTabela = new string[15];
 			string pcRetorno = "";
-			bool bPfLacoHummer = false;
+			bool bPfLaco = false;
 
 			Texto = VerificaTabelaPreco(Texto, iPfRevenda, bPfInicializa);
 
@@ -2729,14 +2729,14 @@ namespace Componentes
 							Texto = Texto + ") ";
 					}
 				}
-				bPfLacoHummer = true;
+				bPfLaco = true;
 				Texto = pcRetorno + Texto;
 
 				pcRetorno = "";
-				iPfErro = 0;
-				while (bPfLacoHummer)
+				iPfSubselect = 0;
+				while (bPfLaco)
 				{
-					bPfLacoHummer = false;
+					bPfLaco = false;
 					pcTexto = Texto;
 					pcAliasExterno = "";
 					pcAlias = "";
@@ -2902,8 +2902,8 @@ namespace Componentes
 
 						if (!Utils.StringEmpty(pcAlias))
 						{
-							bPfLacoHummer = true;
-							iPfErro = iPfErro + 1;
+							bPfLaco = true;
+							iPfSubselect = iPfSubselect + 1;
 							pcCampo = Copy(Trim(Copy(pcTexto, Pos(pcAlias, UpperCase(pcTexto)) + Length(pcAlias), Length(pcTexto))), Pos("SELECT",
 																			UpperCase(Trim(Copy(pcTexto, Pos(pcAlias, UpperCase(pcTexto)) + Length(pcAlias), Length(pcTexto))))), Length(pcTexto));
 
@@ -3102,11 +3102,11 @@ namespace Componentes
 												pcCampo = Trim(Copy(pcTrecho, Pos("=", UpperCase(pcTrecho)) + 1, Length(pcTrecho)));
 
 											if (Pos(".", pcCampo) > 0)
-												pcTrecho = StringReplace(pcTrecho, pcCampo, "T" + IntToStr(iPfErro) + Copy(pcCampo, Pos(".", pcCampo), Length(pcCampo)), true);
+												pcTrecho = StringReplace(pcTrecho, pcCampo, "T" + IntToStr(iPfSubselect) + Copy(pcCampo, Pos(".", pcCampo), Length(pcCampo)), true);
 											else if (Pos("=" + pcCampo, pcTrecho) > 0)
-												pcTrecho = StringReplace(pcTrecho, "=" + pcCampo, "=T" + IntToStr(iPfErro) + "." + pcCampo, true);
+												pcTrecho = StringReplace(pcTrecho, "=" + pcCampo, "=T" + IntToStr(iPfSubselect) + "." + pcCampo, true);
 											else
-												pcTrecho = StringReplace(pcTrecho, " " + pcCampo, " T" + IntToStr(iPfErro) + "." + pcCampo, true);
+												pcTrecho = StringReplace(pcTrecho, " " + pcCampo, " T" + IntToStr(iPfSubselect) + "." + pcCampo, true);
 
 											if (pcGroupBy == "")
 												pcGroupBy = pcTrecho;
@@ -3150,11 +3150,11 @@ namespace Componentes
 												pcCampo = Trim(Copy(pcTrecho, Pos("=", UpperCase(pcTrecho)) + 1, Length(pcTrecho)));
 
 											if (Pos(".", pcCampo) > 0)
-												pcTrecho = StringReplace(pcTrecho, pcCampo, "T" + IntToStr(iPfErro) + Copy(pcCampo, Pos(".", pcCampo), Length(pcCampo)), true);
+												pcTrecho = StringReplace(pcTrecho, pcCampo, "T" + IntToStr(iPfSubselect) + Copy(pcCampo, Pos(".", pcCampo), Length(pcCampo)), true);
 											else if (Pos("=" + pcCampo, pcTrecho) > 0)
-												pcTrecho = StringReplace(pcTrecho, "=" + pcCampo, "=T" + IntToStr(iPfErro) + "." + pcCampo, true);
+												pcTrecho = StringReplace(pcTrecho, "=" + pcCampo, "=T" + IntToStr(iPfSubselect) + "." + pcCampo, true);
 											else
-												pcTrecho = StringReplace(pcTrecho, " " + pcCampo, " T" + IntToStr(iPfErro) + "." + pcCampo, true);
+												pcTrecho = StringReplace(pcTrecho, " " + pcCampo, " T" + IntToStr(iPfSubselect) + "." + pcCampo, true);
 
 											if (pcGroupBy == "")
 												pcGroupBy = pcTrecho;
@@ -3218,10 +3218,10 @@ namespace Componentes
 							}
 
 							// Troca o subselect por um left join
-							Texto = " left outer join (" + Texto + ") T" + IntToStr(iPfErro) + " on (" + pcGroupBy + ")";
+							Texto = " left outer join (" + Texto + ") T" + IntToStr(iPfSubselect) + " on (" + pcGroupBy + ")";
 
 							Pos1 = Pos(" PONTO_DE_SUBSTITUICAO ", UpperCase(pcTexto));
-							pcTexto = StringReplace(pcTexto, " PONTO_DE_SUBSTITUICAO ", "T" + IntToStr(iPfErro) + ".VALOR", true);
+							pcTexto = StringReplace(pcTexto, " PONTO_DE_SUBSTITUICAO ", "T" + IntToStr(iPfSubselect) + ".VALOR", true);
 
 							pcCampo = Copy(pcTexto, Pos1, Length(pcTexto));
 							if (UpperCase(Copy(Trim(Copy(pcCampo, Pos(" " + pcAliasExterno + " ", UpperCase(pcCampo)) + 2 + Length(pcAliasExterno), Length(pcCampo))), 1, 2)) == "ON")
@@ -3280,14 +3280,14 @@ namespace Componentes
 						while (Pos("( ", pcVALOR) > 0)//remover espaços após parênteses
 							pcVALOR = StringReplace(pcVALOR, "( ", "(", true);
 						Texto = Trim(Copy(Texto, Pos("||", Texto) + 2, Length(Texto)));
-						bool bLaco0 = false;
+						bool bLaco = false;
 						while (Pos(" ", pcVALOR) > 0)
 						{
 							if (NumStr(Trim(Copy(pcVALOR, Pos(" ", pcVALOR), Length(pcVALOR))), ')') > NumStr(Trim(Copy(pcVALOR, Pos(" ", pcVALOR), Length(pcVALOR))), '(')
 								&& pcVALOR[Length(pcVALOR) - 1] == ')' && Pos(",", pcVALOR) == 0 && Pos("UNION", UpperCase(pcVALOR)) == 0
-								&& NumStr(Trim(Copy(pcVALOR, Pos(" ", pcVALOR), Length(pcVALOR))), ')') > 1 && !bLaco0)
+								&& NumStr(Trim(Copy(pcVALOR, Pos(" ", pcVALOR), Length(pcVALOR))), ')') > 1 && !bLaco)
 							{
-								bLaco0 = true;
+								bLaco = true;
 								pcCampo = "";
 								ParAberto = 0;
 								ParFecha = 0;
@@ -3309,7 +3309,7 @@ namespace Componentes
 							}
 							else
 							{
-								bLaco0 = false;
+								bLaco = false;
 								if (Pos("COALESCE", UpperCase(Trim(pcVALOR))) == 1)
 								{
 									pcCampo = "";
