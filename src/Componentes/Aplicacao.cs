@@ -69,7 +69,7 @@ namespace Componentes
         {
             int delta;
             delta = getDiferencaHorasFuso();
-            return Convert.ToDateTime(dt).AddHours(delta);
+            return dt.AddHours(delta);
         }
 
         public DateTime ConverteHoraLocal(object dt)
@@ -554,7 +554,7 @@ namespace Componentes
                                 }
 
                                 //Lista de empresas liberadas para os dados gerais
-                                List<string> lstEmpresas = new List<string>(); ;
+                                List<string> lstEmpresas = new List<string>();
                                 foreach (TFilial f in Configuracoes.Filiais)
                                 {
                                     lstEmpresas.Add(f.IdEmpresa.ToString());

@@ -74,22 +74,11 @@ namespace Componentes
         // abre um data Reader
         public SqliteDataReader AbrirDataReader(string comandoSQL)
         {
-            SqliteDataReader rdr;
-
-            try
+            using (SqliteCommand cmd = Conexao.CreateCommand())
             {
-                using (SqliteCommand cmd = Conexao.CreateCommand())
-                {
-                    cmd.CommandText = comandoSQL;
+                cmd.CommandText = comandoSQL;
 
-                    rdr = cmd.ExecuteReader();
-
-                    return rdr;
-                }
-            }
-            catch
-            {
-                throw;
+                return cmd.ExecuteReader();
             }
         }
 

@@ -1291,7 +1291,7 @@ namespace Componentes
 			if (PData == DBNull.Value)
 				return "";
 
-			String RetStr = RetStr = Convert.ToDateTime(PData).ToString("HH:mm:ss");
+			String RetStr = Convert.ToDateTime(PData).ToString("HH:mm:ss");
 
 			return RetStr;
 		}
@@ -1750,7 +1750,7 @@ namespace Componentes
 
 		public double CalculaAlturaAjustada(int largura, int altura, int marginLargura)
 		{
-			double res = (double)(((altura * (page.Width - marginLargura)) / largura));
+			double res = (altura * (page.Width - marginLargura)) / largura;
 
 			return res;
 		}
@@ -1895,7 +1895,7 @@ namespace Componentes
 				sql = "((";
 				for (int i = 0; i < itens.Count; i++)
 				{
-					String item = (string)itens[i];
+					String item = itens[i];
 
 					for (int x = 0; x < Campos.Length; x++)
 					{

@@ -268,8 +268,7 @@ namespace Emulador
 
         public string EsperaTexto(string trecho, int segundos = 10)
         {
-            string tela = "";
-            Hospedeiro.ExecutaAte(() => (tela = Tela()).Contains(trecho), TimeSpan.FromSeconds(segundos));
+            Hospedeiro.ExecutaAte(() => Tela().Contains(trecho), TimeSpan.FromSeconds(segundos));
             return Tela();
         }
     }
